@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -12,7 +13,7 @@ namespace MaDoVi.Tests
 	{
 		/// <summary>
 		/// Every text that the windows read through Strings is in the built assembly, and so is the
-		/// licence text that the About dialog shows. ResourceManager can't be used on Linux (it reads
+		/// licence text and version that the About dialog shows. ResourceManager can't be used on Linux (it reads
 		/// assembly attributes that name PresentationCore), so the stream is read directly.
 		/// </summary>
 		[Fact]
@@ -37,7 +38,11 @@ namespace MaDoVi.Tests
 			Assert.Contains("notes.pdf", string.Format(values["MAIN_WINDOW_NOT_MARKDOWN"], "notes.pdf"));
 			Assert.True(System.Uri.IsWellFormedUriString(values["ABOUT_URL"], System.UriKind.Absolute));
 
+			// The About dialog: licence texts, and the company and version of the file.
 			Assert.Contains("Permission is hereby granted", TestResources.ReadText("MaDoVi.Resources.licenses.txt"));
+			var version = FileVersionInfo.GetVersionInfo(assembly.Location);
+			Assert.Equal("ObraTo", version.CompanyName);
+			Assert.Matches(@"^\d+\.\d+\.\d+$", version.ProductVersion);
 		}
 	}
 }
