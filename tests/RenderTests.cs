@@ -28,6 +28,8 @@ namespace MaDoVi.Tests
 					RedirectStandardOutput = true,
 					RedirectStandardError = true,
 				};
+				// Its own config folder, apart from the one that ConfigTests points XDG_CONFIG_HOME at.
+				psi.Environment["XDG_CONFIG_HOME"] = dir;
 				foreach (var arg in new[] {
 					"--headless", "--no-sandbox", "--disable-gpu", "--disable-quic", "--no-first-run",
 					"--disable-background-networking", "--disable-component-update", "--disable-sync",
