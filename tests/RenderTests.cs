@@ -39,7 +39,6 @@ namespace MaDoVi.Tests
 				}
 				using (var process = Process.Start(psi)!)
 				{
-					process.ErrorDataReceived += (s, e) => { };
 					process.BeginErrorReadLine();
 					var dom = process.StandardOutput.ReadToEnd();
 					Assert.True(process.WaitForExit(60000), "chromium did not exit");

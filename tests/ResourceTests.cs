@@ -12,9 +12,9 @@ namespace MaDoVi.Tests
 	public class ResourceTests
 	{
 		/// <summary>
-		/// Every text that the windows read through Strings is in the built assembly, and so is the
-		/// licence text and version that the About dialog shows. ResourceManager can't be used on Linux (it reads
-		/// assembly attributes that name PresentationCore), so the stream is read directly.
+		/// Every text that the windows read through Strings is in the built assembly, and so are the
+		/// licence text and version that the About dialog shows. ResourceManager can't be used on
+		/// Linux (it reads assembly attributes that name PresentationCore), so the stream is read.
 		/// </summary>
 		[Fact]
 		public void WindowsFindAllTheirTexts()
