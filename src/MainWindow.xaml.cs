@@ -135,6 +135,7 @@ namespace MaDoVi
 		{
 			watcher.EnableRaisingEvents = false;
 			watcher.Changed -= Watcher_Changed;
+			watcher.Dispose();
         }
 
 		/// <summary>
