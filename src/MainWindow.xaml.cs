@@ -169,8 +169,7 @@ namespace MaDoVi
 			{
 				using (var sr = new StreamReader(data!))
 				{
-					string ret = sr.ReadToEnd();
-					return ret;
+					return sr.ReadToEnd();
 				}
 			}
 		}
@@ -234,7 +233,7 @@ namespace MaDoVi
             // because WebView2 only exists from then on.
             if (StartupFilePath != null)
             {
-                OpenFile(StartupFilePath!);
+                OpenFile(StartupFilePath);
                 StartupFilePath = null;
             }
 			else

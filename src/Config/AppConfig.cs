@@ -63,7 +63,7 @@ namespace MaDoVi.Config
             try
             {
 
-                return LoadFromJson<AppConfig>(Path.Combine(GetConfigDirectory(true).FullName, CONF_FILE_NAME))!;
+                return LoadFromJson<AppConfig>(Path.Combine(GetConfigDirectory(true).FullName, CONF_FILE_NAME));
             }
 			catch(Exception e)
 			{

@@ -25,8 +25,7 @@ namespace MaDoVi.Windows
             using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("MaDoVi.Resources.licenses.txt"))
             using (var sr = new System.IO.StreamReader(stream!))
             {
-                var text = sr.ReadToEnd();
-                LicenseTextBlock.Text = text!;
+                LicenseTextBlock.Text = sr.ReadToEnd();
             }
 
             //----------------------

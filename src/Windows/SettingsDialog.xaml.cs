@@ -72,8 +72,7 @@ namespace MaDoVi.Windows
             {
                 using (var sr = new StreamReader(data!))
                 {
-                    string ret = sr.ReadToEnd();
-                    this.CssText.Text = ret;
+                    this.CssText.Text = sr.ReadToEnd();
                 }
             }
         }
