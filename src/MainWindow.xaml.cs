@@ -316,7 +316,7 @@ namespace MaDoVi
 			Edge.Visibility = Visibility.Visible;
         }
 
-        private void MenuHelp_About_Click(object sender, RoutedEventArgs e)
+        private void MenuTool_About_Click(object sender, RoutedEventArgs e)
         {
 			var dialog = new AboutDialog();
 			dialog.ShowDialog();
